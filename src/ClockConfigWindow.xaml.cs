@@ -125,6 +125,7 @@ namespace DaldaLix
                             $"BT={BeepTimer.SelectedValue}";
                 }
                 using var client = new System.Net.Http.HttpClient();
+                bool allUpdated = true;
                 foreach (var dev in MainWindowViewModel.Current.SelectedDevices)
                 {
                     var devType = dev.DeviceType.ToLower();
@@ -140,8 +141,11 @@ namespace DaldaLix
                     if (!response.IsSuccessStatusCode)
                     {
                         MessageBox.Show($"Failed to update {dev.Hostname} ({dev.IP})");
+                        allUpdated = false;
                     }
                 }
+                if (!allUpdated)
+                    return;
                 MessageBox.Show("Successfully updated the devices");
                 Close();
             }

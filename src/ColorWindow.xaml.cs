@@ -102,6 +102,7 @@ namespace DaldaLix
                                 $"CS={stopColor.SelectedValue}&" +
                                 $"WF={waveFormat.SelectedValue}";
                 using var client = new System.Net.Http.HttpClient();
+                bool allUpdated = true;
                 foreach (var dev in MainWindowViewModel.Current.SelectedDevices)
                 {
                     var origDevType = dev.DeviceType.ToLower();
@@ -113,8 +114,11 @@ namespace DaldaLix
                     if (!response.IsSuccessStatusCode)
                     {
                         MessageBox.Show($"Failed to update {dev.Hostname} ({dev.IP})");
+                        allUpdated = false;
                     }
                 }
+                if (!allUpdated)
+                    return;
                 MessageBox.Show("Successfully updated the devices");
                 Close();
             }

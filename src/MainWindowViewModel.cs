@@ -349,10 +349,10 @@ namespace DaldaLix
                         //Send the GET request
                         var response = await client.GetAsync(url);
 
-                        //Log the result to the console
+                        //Report a failure to the user, log a success to the console
                         if (!response.IsSuccessStatusCode)
                         {
-                            Console.WriteLine($"❌ Failed to update {dev.Hostname} ({dev.IP})");
+                            MessageBox.Show($"Failed to update {dev.Hostname} ({dev.IP})");
                         }
                         else
                         {
@@ -361,7 +361,7 @@ namespace DaldaLix
                     }
                     catch (Exception ex)
                     {
-                        Console.WriteLine($"⚠️ Error sending to {dev.Hostname} ({dev.IP}): {ex.Message}");
+                        MessageBox.Show($"Error sending to {dev.Hostname} ({dev.IP}): {ex.Message}");
                     }
                 }
             }
@@ -475,11 +475,11 @@ namespace DaldaLix
                         if (response.IsSuccessStatusCode)
                             Console.WriteLine($"✅ Settings updated for {dev.Hostname} ({dev.IP})");
                         else
-                            Console.WriteLine($"❌ Failed for {dev.Hostname} ({dev.IP}) → {response.StatusCode}");
+                            MessageBox.Show($"Failed for {dev.Hostname} ({dev.IP}) → {response.StatusCode}");
                     }
                     catch (Exception ex)
                     {
-                        Console.WriteLine($"⚠️ Error sending to {dev.Hostname} ({dev.IP}): {ex.Message}");
+                        MessageBox.Show($"Error sending to {dev.Hostname} ({dev.IP}): {ex.Message}");
                     }
                 }
             }

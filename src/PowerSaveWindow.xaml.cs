@@ -54,6 +54,7 @@ namespace DaldaLix
             try
             {
                 using var client = new HttpClient();
+                bool allSaved = true;
 
                 foreach (var dev in MainWindowViewModel.Current.SelectedDevices)
                 {
@@ -75,8 +76,14 @@ namespace DaldaLix
                     var response = await client.GetAsync(url);
 
                     if (!response.IsSuccessStatusCode)
+                    {
                         MessageBox.Show($"Failed: {response.StatusCode}");
+                        allSaved = false;
+                    }
                 }
+
+                if (!allSaved)
+                    return;
 
                 MessageBox.Show("Power save configuration saved.");
                 Close();

@@ -121,6 +121,7 @@ namespace DaldaLix
 
                 using (HttpClient client = new HttpClient())
                 {
+                    bool allUpdated = true;
                     foreach (var device in MainWindowViewModel.Current.SelectedDevices)
                     {
                         // Each device's username is its lower-cased DeviceType, so the shared
@@ -130,14 +131,17 @@ namespace DaldaLix
 
                         string url = $"http://{device.IP}/admin/color.htm?{endpointSuffix}";
                         // A network error throws and ends the loop at this device, while a
-                        // non-success status is only reported.
+                        // non-success status is reported, the loop goes on and the window stays open.
                         var response = await client.GetAsync(url);
 
                         if (!response.IsSuccessStatusCode)
                         {
                             MessageBox.Show($"Failed to update {device.Hostname} ({device.IP})");
+                            allUpdated = false;
                         }
                     }
+                    if (!allUpdated)
+                        return;
                     MessageBox.Show($"Successfully updated the devices");
                     this.Close();
                 }
