@@ -78,10 +78,10 @@ namespace DaldaLix
                 using var client = new HttpClient();
 
                 // Basic Auth (ASCII)
-                string me = _device.DeviceType.ToLower();
-                if (_device.DeviceType.Contains("EDES")) { me = me.Remove(me.Length - 1); }
+                string username = _device.DeviceType.ToLower();
+                if (_device.DeviceType.Contains("EDES")) { username = username.Remove(username.Length - 1); }
                 string pwd = "YOUR_PASSWORD";
-                var authBytes = System.Text.Encoding.ASCII.GetBytes(me + ":" + pwd);
+                var authBytes = System.Text.Encoding.ASCII.GetBytes(username + ":" + pwd);
                 client.DefaultRequestHeaders.Authorization =
                     new AuthenticationHeaderValue("Basic", Convert.ToBase64String(authBytes));
 

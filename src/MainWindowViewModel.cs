@@ -330,12 +330,12 @@ namespace DaldaLix
                     try
                     {
                         // Basic Auth with ASCII
-                        string me = dev.DeviceType.ToLower();
+                        string username = dev.DeviceType.ToLower();
                         if (dev.DeviceType.Contains("EDES")) // remove s at end
                         {
-                            me = me.Remove(me.Length - 1);
+                            username = username.Remove(username.Length - 1);
                         }
-                        var authBytes = System.Text.Encoding.ASCII.GetBytes(me + ":YOUR_PASSWORD");
+                        var authBytes = System.Text.Encoding.ASCII.GetBytes(username + ":YOUR_PASSWORD");
                         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic",
                             System.Convert.ToBase64String(authBytes));
 
@@ -397,12 +397,12 @@ namespace DaldaLix
                     try
                     {
                         // Basic Auth with ASCII
-                        string me = dev.DeviceType.ToLower();
+                        string username = dev.DeviceType.ToLower();
                         if (dev.DeviceType.Contains("EDES")) // remove s at end
                         {
-                            me = me.Remove(me.Length - 1);
+                            username = username.Remove(username.Length - 1);
                         }
-                        var authBytes = System.Text.Encoding.ASCII.GetBytes(me + ":YOUR_PASSWORD");
+                        var authBytes = System.Text.Encoding.ASCII.GetBytes(username + ":YOUR_PASSWORD");
                         client.DefaultRequestHeaders.Authorization =
                             new AuthenticationHeaderValue("Basic", Convert.ToBase64String(authBytes));
 
@@ -437,10 +437,10 @@ namespace DaldaLix
                     try
                     {
                         // Basic Auth (ASCII)
-                        string me = dev.DeviceType.ToLower();
-                        if (dev.DeviceType.Contains("EDES")) { me = me.Remove(me.Length - 1); }
+                        string username = dev.DeviceType.ToLower();
+                        if (dev.DeviceType.Contains("EDES")) { username = username.Remove(username.Length - 1); }
                         string pwd = "YOUR_PASSWORD";
-                        var authBytes = System.Text.Encoding.ASCII.GetBytes(me + ":" + pwd);
+                        var authBytes = System.Text.Encoding.ASCII.GetBytes(username + ":" + pwd);
                         client.DefaultRequestHeaders.Authorization =
                             new AuthenticationHeaderValue("Basic", Convert.ToBase64String(authBytes));
 

@@ -59,12 +59,12 @@ namespace DaldaLix
                 foreach (var dev in MainWindowViewModel.Current.SelectedDevices)
                 {
                     // Basic Auth with ASCII
-                    string me = dev.DeviceType.ToLower();
+                    string username = dev.DeviceType.ToLower();
                     if (dev.DeviceType.Contains("EDES")) // remove s at end
                     {
-                        me = me.Remove(me.Length - 1);
+                        username = username.Remove(username.Length - 1);
                     }
-                    var authBytes = System.Text.Encoding.ASCII.GetBytes(me + ":YOUR_PASSWORD");
+                    var authBytes = System.Text.Encoding.ASCII.GetBytes(username + ":YOUR_PASSWORD");
                     client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(authBytes));
 
                     //Build the device URL

@@ -126,8 +126,8 @@ namespace DaldaLix
                     {
                         // Each device's username is its lower-cased DeviceType, so the shared
                         // client's header is replaced on every pass.
-                        var hostName = device.DeviceType.ToLower();
-                        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes(hostName + ":DEVICE_PASSWORD_PLACEHOLDER")));
+                        var username = device.DeviceType.ToLower();
+                        client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes(username + ":DEVICE_PASSWORD_PLACEHOLDER")));
 
                         string url = $"http://{device.IP}/admin/color.htm?{endpointSuffix}";
                         // A network error throws and ends the loop at this device, while a
