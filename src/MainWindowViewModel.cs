@@ -129,7 +129,7 @@ namespace DaldaLix
             try
             {
                 GlobalUDP.UDPClient = new UdpClient();
-                GlobalUDP.EP = new IPEndPoint(IPAddress.Parse("255.255.255.255"), 30303);
+                GlobalUDP.EP = new IPEndPoint(IPAddress.Broadcast, 30303);
                 IPEndPoint ep = new IPEndPoint(IPAddress.Any, 30303);
                 Byte[] broadcast = Encoding.ASCII.GetBytes("Discovery message.");
                 GlobalUDP.UDPClient.Client.Bind(ep);
@@ -138,7 +138,7 @@ namespace DaldaLix
 
                 GlobalUDP.UDPClient.BeginReceive(new AsyncCallback(ReceiveCallback), GlobalUDP);
 
-                GlobalUDP.UDPClient.Send(broadcast, broadcast.Length, new IPEndPoint(IPAddress.Parse("255.255.255.255"), 30303));
+                GlobalUDP.UDPClient.Send(broadcast, broadcast.Length, new IPEndPoint(IPAddress.Broadcast, 30303));
             }
             catch
             {
@@ -205,7 +205,7 @@ namespace DaldaLix
             try
             {
                 Byte[] firstDatagram = Encoding.ASCII.GetBytes("Discovery: Who dis?");
-                GlobalUDP.UDPClient.Send(firstDatagram, firstDatagram.Length, new IPEndPoint(IPAddress.Parse("255.255.255.255"), 30303));
+                GlobalUDP.UDPClient.Send(firstDatagram, firstDatagram.Length, new IPEndPoint(IPAddress.Broadcast, 30303));
                 FilterDevices();
 
             }
@@ -382,7 +382,7 @@ namespace DaldaLix
 
             if (win.ShowDialog() == true)
             {
-                // ✅ Now perform the actual set-time for each selected device
+                // Set the time on each selected device
                 SetTimeAndDateForDevices(win.EnteredTime, win.EnteredDate, SelectedDevices);
             }
 

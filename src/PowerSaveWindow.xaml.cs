@@ -45,11 +45,11 @@ namespace DaldaLix
         private async void Save_Click(object sender, RoutedEventArgs e)
         {
             string flag = (EnableLowPowerCombo.SelectedItem as ComboBoxItem)?.Tag.ToString();
-            string intF = (IntensityCombo.SelectedItem as ComboBoxItem)?.Tag.ToString();
+            string intensity = (IntensityCombo.SelectedItem as ComboBoxItem)?.Tag.ToString();
             string beep = (BeepCombo.SelectedItem as ComboBoxItem)?.Tag.ToString();
 
-            string timeFrom = $"{FromTimeBox.Text}";
-            string timeTo = $"{ToTimeBox.Text}";
+            string timeFrom = FromTimeBox.Text;
+            string timeTo = ToTimeBox.Text;
 
             try
             {
@@ -69,7 +69,7 @@ namespace DaldaLix
 
                     //Build the device URL
                     string url =
-                        $"http://{dev.IP}/admin/lopwr.htm?en={flag}&in={intF}&be={beep}" +
+                        $"http://{dev.IP}/admin/lopwr.htm?en={flag}&in={intensity}&be={beep}" +
                         $"&fr={WebUtility.UrlEncode(timeFrom)}&to={WebUtility.UrlEncode(timeTo)}";
 
                     //Send the GET request

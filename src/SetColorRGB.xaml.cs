@@ -142,7 +142,7 @@ namespace DaldaLix
                     }
                     if (!allUpdated)
                         return;
-                    MessageBox.Show($"Successfully updated the devices");
+                    MessageBox.Show("Successfully updated the devices");
                     this.Close();
                 }
             }
